@@ -612,7 +612,7 @@ namespace DalleRex.BrowseControl
         /// Ignored during the initial build, where OnBuildDatabaseFinish builds all the links at
         /// once. A non-cumulative function added to a derived site changes what it reads from. So
         /// the links are rebuilt, and shadow nodes refreshed, on the derived site and on the node
-        /// of every source logging function.
+        /// of the site of every source logging function.
         /// </summary>
         private void AddLoggingFunction(object sender, PWObject pw, LoggingFunction loggingFunction)
         {
@@ -626,7 +626,7 @@ namespace DalleRex.BrowseControl
                 AddShadowNodes(node);
                 foreach (LoggingFunctionSkeleton l in d.GetSourceLoggingFunctionSkeletons())
                 {
-                    node = FindNode(l.m_PWObject);
+                    node = FindNode(l.m_PWObject.Parent);
                     AddShadowNodes(node);
                 }
             }
@@ -2288,12 +2288,12 @@ namespace DalleRex.BrowseControl
             {
                 if ((objMenuItem.ObjectType & objOwnerPWObject.DataObjectType) == objOwnerPWObject.DataObjectType)
                 {
-                    objMenuItem.Click += new EventHandler(mniContextMenuItem_Click);
+                    ((MenuItem)objMenuItem).Click += new EventHandler(mniContextMenuItem_Click);
                     if (objMenuItem.MenuItems.Count > 0)
                     {
                         foreach (Object objMnuItem in objMenuItem.MenuItems)
                         {
-                            ((PWMenuItem)objMnuItem).Click += new EventHandler(mniContextMenuItem_Click);
+                            ((MenuItem)objMnuItem).Click += new EventHandler(mniContextMenuItem_Click);
                         }
                     }
                     m_objContextMenu.MenuItems.Add(objMenuItem);

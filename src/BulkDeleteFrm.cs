@@ -6,7 +6,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using DalleRex.CommonLib;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
 
