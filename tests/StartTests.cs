@@ -1,0 +1,36 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace BrowseControl.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartShowsViewsAboveTheDatabaseWithItsObjectsToolbarAndMenu()
+        {
+            Ui.Run(() =>
+            {
+                using (Session s = new Session())
+                {
+                    Assert.Equal(new[] { "Views", "Database" }, s.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+                    Assert.Equal(new[] { "XiLog sites" }, Session.Texts(s.Node("Views")));
+                    Assert.Equal(new[] { "Inlet" }, Session.Texts(s.Node("Views", "XiLog sites")));
+                    Assert.Equal(new[] { "North", "South" }, Session.Texts(s.Node("Database")));
+                    Assert.NotNull(s.Node("Database", "North", "Hills", "Hilltop", "Flow"));
+                    TreeNode inlet = s.Node("Database", "North", "Inlet");
+                    Assert.Contains("Events", Session.Texts(inlet));
+                    // The derived site shows its sources as shadow nodes, and each source shows it.
+                    Assert.Equal(new[] { "Hilltop", "Inlet", "Flow" }, Session.Texts(s.Node("Database", "South", "Total")));
+                    Assert.Contains("Total", Session.Texts(inlet));
+                    Assert.Equal(9, s.Node("Database", "South", "Total").ImageIndex);
+                    Assert.Equal(17, s.ToolBar.Items.Count);
+                    MenuItem menu = s.Host.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Database");
+                    Assert.Equal(new[] { "Delete", "Bulk Delete", "Rename", "Bulk Move", "Views", "-", "Format Data Type" },
+                        menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
+                    Assert.Empty(s.Host.Log);
+                }
+            });
+        }
+    }
+}
