@@ -437,9 +437,8 @@ namespace DalleRex.BrowseControl
         delegate void OnRemovePWObjectDelegate(object Sender, PWObjectEventArgs e);
         /// <summary>
         /// Uses the blocking Invoke, so the nodes are gone before the database event returns to its
-        /// raiser. TreeNodeCollection.Remove detaches a node from whatever parent holds it. This is
-        /// why nested matches, including copies under Views and shadow nodes, can all be removed
-        /// through the top-level collection.
+        /// raiser. Each node detaches itself from whatever parent holds it, so nested matches,
+        /// including copies under Views and shadow nodes, are all removed.
         /// </summary>
         private void OnRemovePWObject(object Sender, PWObjectEventArgs e)
         {
@@ -462,7 +461,7 @@ namespace DalleRex.BrowseControl
                 foreach (TreeNode node in FindRelatedNodes(e.PWObject))
                 {
                     //remove the node from the tree
-                    m_objBrowseControl.Nodes.Remove(node);
+                    node.Remove();
                 }
             }
         }
