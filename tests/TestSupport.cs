@@ -119,7 +119,9 @@ namespace BrowseControl.Tests
                 else if (m_Drivers.ContainsKey(form.GetType()))
                 {
                     m_Seen.Add(form);
-                    m_Drivers[form.GetType()](form);
+                    // Posted, so the tick ends and the timer can answer what the driver opens.
+                    Form driven = form;
+                    form.BeginInvoke((Action)(() => m_Drivers[driven.GetType()](driven)));
                 }
             }
         }
