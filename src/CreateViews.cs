@@ -59,10 +59,13 @@ namespace DalleRex.BrowseControl {
 			cmbViews.SuspendLayout();
 			var selectedItem = cmbViews.SelectedItem;
 			// Clearing first is needed because assigning the same list instance again does not
-			// refresh the items or their display names.
+			// refresh the items or their display names. The display member is set while no list is
+			// bound, since setting it over an empty list fails on Mono, and a new binding context
+			// drops the list position kept from before a removal.
 			cmbViews.DataSource = null;
-			cmbViews.DataSource = this.Views;
+			cmbViews.BindingContext = new BindingContext();
 			cmbViews.DisplayMember = "Name";
+			cmbViews.DataSource = this.Views;
 			// Rebinding resets the selection, so the previous item is restored.
 			cmbViews.SelectedItem = selectedItem;
 			cmbViews.ResumeLayout();

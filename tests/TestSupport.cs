@@ -89,6 +89,7 @@ namespace BrowseControl.Tests
         private readonly Queue<DialogResult> m_Answers;
         private readonly Dictionary<Type, Action<Form>> m_Drivers = new Dictionary<Type, Action<Form>>();
         public readonly List<string> Messages = new List<string>();
+        private Exception m_Error;
 
         public Dialogs(params DialogResult[] answers)
         {
@@ -121,14 +122,23 @@ namespace BrowseControl.Tests
                     m_Seen.Add(form);
                     // Posted, so the tick ends and the timer can answer what the driver opens.
                     Form driven = form;
-                    form.BeginInvoke((Action)(() => m_Drivers[driven.GetType()](driven)));
+                    form.BeginInvoke((Action)(() =>
+                    {
+                        try { m_Drivers[driven.GetType()](driven); }
+                        catch (Exception e) { m_Error = m_Error ?? e; driven.Close(); }
+                    }));
                 }
             }
         }
 
+        /// <summary>
+        /// Rethrows what a driver failed with.
+        /// </summary>
         public void Dispose()
         {
             m_Timer.Dispose();
+            if (m_Error != null)
+                throw new Exception(m_Error.Message, m_Error);
         }
     }
 
