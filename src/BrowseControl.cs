@@ -326,10 +326,12 @@ namespace DalleRex.BrowseControl
         /// When the parent has no node yet, the parent is added instead. AddTreeNode walks
         /// Children, so the new object arrives as part of its parent's subtree. This climbs until
         /// it reaches an ancestor that has a node; after a build, the root node always carries the
-        /// Database object.
+        /// Database object. An object that already arrived that way is not added again.
         /// </summary>
         private void AddPWObject(PWObject pw)
         {
+            if (FindNode(pw) != null)
+                return;
             TreeNode foundNode = FindNode(pw.Parent);
 
             if (foundNode == null)

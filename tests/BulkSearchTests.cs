@@ -102,7 +102,7 @@ namespace BrowseControl.Tests
                     handheld.Children.Add(new PDAPWObject(ObjectType.Sites, "Meter"));
                     Ui.Call(s.Browser, "trvBrowse_DragDrop", s.Tree, new DragEventArgs(new DataObject(handheld), 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.Copy));
                     Ui.Pump();
-                    Assert.NotNull(s.Node("Database", "South", "Handheld", "Meter"));
+                    Assert.Equal(new[] { "Meter" }, Session.Texts(s.Node("Database", "South", "Handheld")));
                     s.Restart();
                     Assert.NotNull(s.Node("Database", "South", "Handheld", "Meter"));
                     Assert.NotNull(s.Node("Database", "South", "Hilltop"));

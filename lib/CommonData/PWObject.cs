@@ -128,15 +128,13 @@ namespace DalleRex.CommonData
             {
                 if (IsSite())
                 {
-                    string strText = IsDerivedSite ? DataObjectTypeDesc : LoggerFamily;
+                    List<string> lines = new List<string> { IsDerivedSite ? DataObjectTypeDesc : LoggerFamily };
                     if (m_Config != null)
                     {
-                        if (m_Config.SerialNumber.Length > 0)
-                            strText += "\nSerial number: " + m_Config.SerialNumber;
-                        if (m_Config.PhoneNumber.Length > 0)
-                            strText += "\nPhone number: " + m_Config.PhoneNumber;
+                        lines.Add(m_Config.SerialNumber.Length > 0 ? "Serial number: " + m_Config.SerialNumber : "");
+                        lines.Add(m_Config.PhoneNumber.Length > 0 ? "Phone number: " + m_Config.PhoneNumber : "");
                     }
-                    return strText;
+                    return String.Join("\n", lines.FindAll(strLine => strLine.Length > 0));
                 }
                 if (m_LoggingFunction != null)
                     return String.Format("{0} ({1})", m_LoggingFunction.Type, m_LoggingFunction.DataUnits);
