@@ -239,6 +239,22 @@ namespace BrowseControl.Tests
         }
 
         [Fact]
+        public void SiteIconSentBeforeTheToolbarIsReadGivesItsDeleteVariant()
+        {
+            Ui.Run(() =>
+            {
+                IPlugBI browser = new DalleRex.BrowseControl.BrowseControl();
+                Assert.True(browser.Exec(new PlugCmd(null, "BrowseWindow", "changesiteicon", new ArrayList { Solid(Color.Green) })));
+                ImageList toolImages = browser.ToolBars[0].ImageList;
+                Assert.Equal(Color.Green.ToArgb(), Centre(toolImages, 4));
+                Bitmap delete = new Icon(new Icon(typeof(DalleRex.BrowseControl.BrowseControl).Assembly.GetManifestResourceStream("BrowseControl.Delete.ico")), 16, 16).ToBitmap();
+                Bitmap merged = (Bitmap)toolImages.Images[5];
+                Point mark = Enumerable.Range(0, 256).Select(i => new Point(i % 16, i / 16)).First(p => delete.GetPixel(p.X, p.Y).A == 255);
+                Assert.Equal(delete.GetPixel(mark.X, mark.Y).ToArgb(), merged.GetPixel(mark.X, mark.Y).ToArgb());
+            });
+        }
+
+        [Fact]
         public void QueryCommandsAnswerTheObjectsAndTheirData()
         {
             Ui.Run(() =>
