@@ -25,8 +25,12 @@ namespace BrowseControl.Tests
                     Assert.Contains("Total", Session.Texts(inlet));
                     Assert.Equal(9, s.Node("Database", "South", "Total").ImageIndex);
                     Assert.Equal(17, s.ToolBar.Items.Count);
+                    s.Click(s.Node("Database"));
+                    Assert.Equal(new[] { 7, 13 }, Enumerable.Range(7, 10).Where(i => s.ToolBar.Items[i].Enabled && s.ToolBar.Items[i] is ToolStripButton));
+                    s.Click(inlet);
+                    Assert.Equal(new[] { 14 }, Enumerable.Range(7, 10).Where(i => s.ToolBar.Items[i].Enabled && s.ToolBar.Items[i] is ToolStripButton));
                     MenuItem menu = s.Host.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Database");
-                    Assert.Equal(new[] { "Delete", "Bulk Delete", "Rename", "Bulk Move", "Views", "-", "Format Data Type" },
+                    Assert.Equal(new[] { "Delete Site", "Bulk Delete", "Rename Site", "Bulk Move", "Views", "-", "Format Data Type" },
                         menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
                     Assert.Empty(s.Host.Log);
                 }
