@@ -14,18 +14,6 @@ namespace BrowseControl.Tests
     /// </summary>
     public class BulkSearchTests
     {
-        private static TreeNode Child(TreeView tree, params string[] path)
-        {
-            TreeNodeCollection nodes = tree.Nodes;
-            TreeNode node = null;
-            foreach (string text in path)
-            {
-                node = nodes.Cast<TreeNode>().First(n => n.Text == text);
-                nodes = node.Nodes;
-            }
-            return node;
-        }
-
         [Fact]
         public void BulkDeleteRemovesTheTickedObjects()
         {
@@ -35,7 +23,7 @@ namespace BrowseControl.Tests
                 using (Dialogs d = new Dialogs(DialogResult.Yes).On<BulkDeleteFrm>(f =>
                 {
                     Ui.Get<CheckBox>(f, "m_cbSelectAll").Checked = true;
-                    Child(Ui.Get<TreeView>(f, "m_tvItems"), "North").Checked = false;
+                    Session.Node(Ui.Get<TreeView>(f, "m_tvItems"), "North").Checked = false;
                     Ui.Get<Button>(f, "m_btnOK").PerformClick();
                 }))
                 {
@@ -59,12 +47,12 @@ namespace BrowseControl.Tests
                     TreeView items = Ui.Get<TreeView>(f, "m_tvItems");
                     TreeView destination = Ui.Get<TreeView>(f, "m_tvDestination");
                     ok.PerformClick();
-                    Child(items, "North", "Inlet").Checked = true;
+                    Session.Node(items, "North", "Inlet").Checked = true;
                     ok.PerformClick();
-                    Child(items, "South").Checked = true;
-                    destination.SelectedNode = Child(destination, "Database", "South");
+                    Session.Node(items, "South").Checked = true;
+                    destination.SelectedNode = Session.Node(destination, "Database", "South");
                     ok.PerformClick();
-                    Child(items, "South").Checked = false;
+                    Session.Node(items, "South").Checked = false;
                     ok.PerformClick();
                 }))
                 {

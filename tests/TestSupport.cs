@@ -229,7 +229,15 @@ namespace BrowseControl.Tests
         /// </summary>
         public TreeNode Node(params string[] path)
         {
-            TreeNodeCollection nodes = Tree.Nodes;
+            return Node(Tree, path);
+        }
+
+        /// <summary>
+        /// The node of the tree at the path of texts, or null.
+        /// </summary>
+        public static TreeNode Node(TreeView tree, params string[] path)
+        {
+            TreeNodeCollection nodes = tree.Nodes;
             TreeNode node = null;
             foreach (string text in path)
             {
