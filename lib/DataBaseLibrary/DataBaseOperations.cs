@@ -222,7 +222,8 @@ namespace DalleRex.DataBaseLibrary
                 if (!views.Exists(objView => objView.m_Id == objOld.m_Id) && OnViewRemoved != null)
                     OnViewRemoved(this, new ViewEventArgs(objOld));
             }
-            ViewMatchesChanged(null);
+            if (OnViewUpdateEventHandler != null)
+                OnViewUpdateEventHandler(this, new PWObjectEventArgs(null));
         }
 
         private void UpdateMatches()
