@@ -1411,14 +1411,15 @@ namespace DalleRex.BrowseControl
         {
             // Built once and then cached. The buttons made by BuildSearchToolBar and
             // BuildRefreshToolBar are moved onto this toolbar. A ToolStripItem has a single owner,
-            // so the strips those methods return are left without them and are not used. The order
-            // of the Items.Add calls defines m_enuToolBarButton.
+            // so the strips those methods return are left without them and are not used (the
+            // refresh strip is emptied first: Mono keeps a moved item listed, and laid out, in its
+            // old strip too). The order of the Items.Add calls defines m_enuToolBarButton.
             get
             {
                 if (m_objToolBar == null)
                 {
                     BuildSearchToolBar();
-                    BuildRefreshToolBar();
+                    BuildRefreshToolBar().Items.Clear();
                     
                     System.ComponentModel.Container components = new System.ComponentModel.Container();
                     System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(BrowseControl));
@@ -1461,6 +1462,7 @@ namespace DalleRex.BrowseControl
                         m_objToolBar.Items.Add(this.tlbrBtnRemoveSubGroup);
                         m_objToolBar.Items.Add(new System.Windows.Forms.ToolStripSeparator());
                         m_objToolBar.Items.Add(this.tlbrBtnAddSite);
+                        this.tlbrBtnAddSite.Visible = false;
                         m_objToolBar.Items.Add(this.tlbrBtnRemoveSite);
                         m_objToolBar.Items.Add(new System.Windows.Forms.ToolStripSeparator());
                         m_objToolBar.Items.Add(this.tlbrBtnRemoveLoggingFunction);

@@ -144,7 +144,11 @@ namespace BrowseControl.Tests
                     s.Node("Database", "North").Collapse();
                     s.Node("Views", "XiLog sites").Collapse();
                     s.Node("Database", "North", "Inlet").Remove();
-                    Ui.Call(s.Browser, "btnRefreshDatabase_Click", s.Tree, null);
+                    // Refresh stands between the two separators, and a click redraws the tree.
+                    ToolStripItem refresh = s.ToolBar.Items[5];
+                    Assert.Equal("Refresh Database", refresh.ToolTipText);
+                    Assert.InRange(refresh.Bounds.X, s.ToolBar.Items[4].Bounds.Right, s.ToolBar.Items[6].Bounds.Left - refresh.Width);
+                    refresh.PerformClick();
                     TreeNode inlet = s.Node("Database", "North", "Inlet");
                     Ui.Call(s.Browser, "m_objBrowseControl_NodeMouseHover", s.Tree, new TreeNodeMouseHoverEventArgs(inlet));
                     Assert.Equal("XiLog\nSerial number: XL-1\nPhone number: 0123", inlet.ToolTipText);

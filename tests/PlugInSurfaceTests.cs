@@ -28,6 +28,7 @@ namespace BrowseControl.Tests
             public readonly List<PlugCmd> Received = new List<PlugCmd>();
             public Func<PlugCmd, bool> OnExec = c => false;
             public Func<PWContextMenuItem[]> Items = () => null;
+            public Action OnInit = () => { };
 
             public FakePlugIn(string id) { PlugID = id; }
 
@@ -39,7 +40,7 @@ namespace BrowseControl.Tests
             public IHostBI Host { get; set; }
             public bool Exec(PlugCmd c) { Received.Add(c); return OnExec(c); }
             public bool Support(string strAction) { return false; }
-            public void Init() { }
+            public void Init() { OnInit(); }
             public void Term() { }
             public IPlugInForm CreateForm(int id, object data) { return null; }
             public PWStatusBarPanel[] StatusBarPanels { get { return null; } }
@@ -63,16 +64,16 @@ namespace BrowseControl.Tests
         }
 
         /// <summary>
-        /// Restarts the session's program as Program.Start does, with the plug-in loaded first.
+        /// Restarts the session's program as Program.Start does, with the plug-in loaded together
+        /// with the browser, ahead of it.
         /// </summary>
         private static void StartWith(Session s, IPlugBI first)
         {
             s.Host.Close();
             s.Host.Dispose();
             s.Host = new HostForm(new DataBase(s.FilePath));
-            s.Host.LoadPlugIn(first);
             s.Browser = new DalleRex.BrowseControl.BrowseControl();
-            s.Host.LoadPlugIn(s.Browser);
+            s.Host.LoadPlugIns(first, s.Browser);
             s.Host.PostInitAll();
             s.Host.Show();
             Ui.Pump();
@@ -81,7 +82,7 @@ namespace BrowseControl.Tests
         private static FakePlugIn Other(Session s)
         {
             FakePlugIn other = new FakePlugIn("Other");
-            s.Host.LoadPlugIn(other);
+            s.Host.LoadPlugIns(other);
             return other;
         }
 
@@ -121,7 +122,7 @@ namespace BrowseControl.Tests
                     DoubleClick(s, inlet);
                     Assert.Equal(new object[] { "No plug-in Phocus.sms for showsstest" }, s.Host.Log.Cast<object>());
                     FakePlugIn sms = new FakePlugIn("Phocus.sms");
-                    s.Host.LoadPlugIn(sms);
+                    s.Host.LoadPlugIns(sms);
                     DoubleClick(s, inlet);
                     s.DataBase.AddPWObject("Empty", ObjectType.Sites, (PWObject)s.Node("Database", "North").Tag);
                     Ui.Pump();
@@ -150,7 +151,7 @@ namespace BrowseControl.Tests
                     };
                     viewer.Items = () => new[] { item("Show", ObjectType.Sites, false), item("Old show", ObjectType.Sites, true),
                         item("Group chart", ObjectType.LoggingFunctions | ObjectType.Group, false) };
-                    s.Host.LoadPlugIn(viewer);
+                    s.Host.LoadPlugIns(viewer);
                     TreeNode inlet = s.Node("Database", "North", "Inlet");
                     PWObject north = (PWObject)s.Node("Database", "North").Tag;
 
@@ -207,7 +208,7 @@ namespace BrowseControl.Tests
         }
 
         [Fact]
-        public void ImageAndMenuCommandsChangeWhatTheBrowserShows()
+        public void ImageAndSortCommandsChangeWhatTheBrowserShows()
         {
             Ui.Run(() =>
             {
@@ -219,38 +220,60 @@ namespace BrowseControl.Tests
 
                     Assert.True(other.Host.Execute(new PlugCmd(other, "BrowseWindow", "changesorttype", DataBase.NodeSortType.Type)));
                     Assert.Equal(DataBase.NodeSortType.Type, Ui.Get<DataBase.NodeSortType>(s.Browser, "m_eSortType"));
-                    Ask(other, "changesiteicon", new ArrayList { Solid(Color.Red) });
-                    Assert.Equal(Color.Red.ToArgb(), Centre(images, 3));
-                    Ask(other, "changeloggingfunctiondetails", new ArrayList { "Meter", Solid(Color.Blue) });
-                    Assert.Equal(Color.Blue.ToArgb(), Centre(images, 4));
 
                     TreeNode inlet = s.Node("Database", "North", "Inlet");
                     Ask(other, "seterrorobject", inlet.Tag);
                     Assert.Equal(7, inlet.ImageIndex);
                     Assert.Equal(7, inlet.SelectedImageIndex);
-
-                    Ask(other, "hideformatdatamenu", null);
-                    Ask(other, "hideaddsiteicon", null);
-                    Assert.Equal(new[] { "Delete", "Bulk Delete", "Rename", "Bulk Move", "Views" },
-                        ((IPlugBI)s.Browser).MenuItems.Select(m => m.Text).ToArray());
                     Assert.Empty(s.Host.Log);
                 }
             });
         }
 
         [Fact]
-        public void SiteIconSentBeforeTheToolbarIsReadGivesItsDeleteVariant()
+        public void CommandsSentBeforeTheToolbarIsReadChangeItsImagesButtonsAndMenu()
         {
             Ui.Run(() =>
             {
-                IPlugBI browser = new DalleRex.BrowseControl.BrowseControl();
-                Assert.True(browser.Exec(new PlugCmd(null, "BrowseWindow", "changesiteicon", new ArrayList { Solid(Color.Green) })));
-                ImageList toolImages = browser.ToolBars[0].ImageList;
-                Assert.Equal(Color.Green.ToArgb(), Centre(toolImages, 4));
-                Bitmap delete = new Icon(new Icon(typeof(DalleRex.BrowseControl.BrowseControl).Assembly.GetManifestResourceStream("BrowseControl.Delete.ico")), 16, 16).ToBitmap();
-                Bitmap merged = (Bitmap)toolImages.Images[5];
-                Point mark = Enumerable.Range(0, 256).Select(i => new Point(i % 16, i / 16)).First(p => delete.GetPixel(p.X, p.Y).A == 255);
-                Assert.Equal(delete.GetPixel(mark.X, mark.Y).ToArgb(), merged.GetPixel(mark.X, mark.Y).ToArgb());
+                using (Session s = new Session())
+                using (Dialogs d = new Dialogs(DialogResult.OK))
+                {
+                    FakePlugIn first = new FakePlugIn("First");
+                    first.OnInit = () =>
+                    {
+                        Ask(first, "changesiteicon", new ArrayList { Solid(Color.Green) });
+                        Ask(first, "changeloggingfunctiondetails", new ArrayList { "Meter", Solid(Color.Blue) });
+                        Ask(first, "hideaddsiteicon", null);
+                        Ask(first, "hideformatdatamenu", null);
+                    };
+                    StartWith(s, first);
+                    ImageList images = Ui.Get<ImageList>(s.Browser, "imgBrowseList");
+                    Assert.Equal(Color.Green.ToArgb(), Centre(images, 3));
+                    Assert.Equal(Color.Blue.ToArgb(), Centre(images, 4));
+
+                    // The toolbar's site and logging-function images, each with its delete variant.
+                    ImageList toolImages = s.ToolBar.ImageList;
+                    Assert.Equal(Color.Green.ToArgb(), Centre(toolImages, 4));
+                    Assert.Equal(Color.Blue.ToArgb(), Centre(toolImages, 6));
+                    Bitmap delete = new Icon(new Icon(typeof(DalleRex.BrowseControl.BrowseControl).Assembly.GetManifestResourceStream("BrowseControl.Delete.ico")), 16, 16).ToBitmap();
+                    Point mark = Enumerable.Range(0, 256).Select(i => new Point(i % 16, i / 16)).First(p => delete.GetPixel(p.X, p.Y).A == 255);
+                    Assert.Equal(delete.GetPixel(mark.X, mark.Y).ToArgb(), ((Bitmap)toolImages.Images[5]).GetPixel(mark.X, mark.Y).ToArgb());
+                    Assert.Equal("Delete Meter", s.ToolBar.Items[16].ToolTipText);
+
+                    MenuItem menu = s.Host.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Database");
+                    Assert.Equal(new[] { "Delete", "Bulk Delete", "Rename", "Bulk Move", "Views" },
+                        menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
+
+                    // Add Site is hidden in its place; Delete Site still removes a site.
+                    Assert.Equal(17, s.ToolBar.Items.Count);
+                    Assert.False(s.ToolBar.Items[13].Available);
+                    Assert.True(s.ToolBar.Items[14].Available);
+                    s.Click(s.Node("Database", "North", "Inlet"));
+                    s.ToolBarClick(14);
+                    Assert.Null(s.Node("Database", "North", "Inlet"));
+
+                    Assert.Empty(s.Host.Log);
+                }
             });
         }
 

@@ -46,35 +46,43 @@ namespace Host
         }
 
         /// <summary>
-        /// Sets the plug-in's host, adds its toolbars and menu items, and calls Init.
+        /// Loads the plug-ins together: each is added and gets its host first, then, in order,
+        /// each one's toolbars and menu items are read just before its Init, so a plug-in loaded
+        /// ahead of another can send it commands from its Init.
         /// </summary>
-        public void LoadPlugIn(IPlugBI objPlugIn)
+        public void LoadPlugIns(params IPlugBI[] arrPlugIns)
         {
-            m_PlugIns.Add(objPlugIn);
-            objPlugIn.Host = this;
-            PWToolBar[] toolBars = objPlugIn.ToolBars;
-            if (toolBars != null)
+            foreach (IPlugBI objPlugIn in arrPlugIns)
             {
-                foreach (PWToolBar objToolBar in toolBars)
-                    Controls.Add(objToolBar);
+                m_PlugIns.Add(objPlugIn);
+                objPlugIn.Host = this;
             }
-            PWMenuItem[] menuItems = objPlugIn.MenuItems;
-            if (menuItems != null)
+            foreach (IPlugBI objPlugIn in arrPlugIns)
             {
-                foreach (PWMenuItem objItem in menuItems)
+                PWToolBar[] toolBars = objPlugIn.ToolBars;
+                if (toolBars != null)
                 {
-                    MenuItem objMenu = null;
-                    foreach (MenuItem objTop in Menu.MenuItems)
-                    {
-                        if (objTop.Text == objItem.MenuName)
-                            objMenu = objTop;
-                    }
-                    if (objMenu == null)
-                        objMenu = Menu.MenuItems.Add(objItem.MenuName);
-                    objMenu.MenuItems.Add(objItem);
+                    foreach (PWToolBar objToolBar in toolBars)
+                        Controls.Add(objToolBar);
                 }
+                PWMenuItem[] menuItems = objPlugIn.MenuItems;
+                if (menuItems != null)
+                {
+                    foreach (PWMenuItem objItem in menuItems)
+                    {
+                        MenuItem objMenu = null;
+                        foreach (MenuItem objTop in Menu.MenuItems)
+                        {
+                            if (objTop.Text == objItem.MenuName)
+                                objMenu = objTop;
+                        }
+                        if (objMenu == null)
+                            objMenu = Menu.MenuItems.Add(objItem.MenuName);
+                        objMenu.MenuItems.Add(objItem);
+                    }
+                }
+                objPlugIn.Init();
             }
-            objPlugIn.Init();
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Host
         public static HostForm Start(string strFile)
         {
             HostForm objHost = new HostForm(new DataBase(strFile));
-            objHost.LoadPlugIn(new DalleRex.BrowseControl.BrowseControl());
+            objHost.LoadPlugIns(new DalleRex.BrowseControl.BrowseControl());
             objHost.PostInitAll();
             return objHost;
         }
