@@ -227,7 +227,8 @@ namespace DalleRex.BrowseControl
                 bool restricted = ((Field)cmbField.SelectedItem).FieldType == FieldType.Logger;
                 Operation selected = (Operation)cmbOperation.SelectedItem;
                 SelectOperations(restricted);
-                cmbOperation.SelectedItem = selected;
+                if (cmbOperation.Items.Contains(selected))
+                    cmbOperation.SelectedItem = selected;
             }
             m_statementOperation.Statement.SelectedField = (Field)cmbField.SelectedItem;
             CheckCriteriaSelection();

@@ -59,6 +59,13 @@ namespace BrowseControl.Tests
                     s.Restart();
                     Assert.Equal(new[] { "Hilltop", "Flow" }, Session.Texts(s.Node("Database", "South", "Sum")));
                     Assert.DoesNotContain("Sum", Session.Texts(s.Node("Database", "North", "Inlet")));
+
+                    // Properties gives it a new source: both nodes follow at once.
+                    s.ContextMenuClick(s.Node("Database", "South", "Sum"), "Properties");
+                    Edit("Sum", "Inlet / Flow");
+                    Assert.Equal(new[] { "Inlet", "Flow" }, Session.Texts(s.Node("Database", "South", "Sum")));
+                    Assert.Contains("Sum", Session.Texts(s.Node("Database", "North", "Inlet")));
+                    Assert.Equal(new[] { 2.0, 3 }, Values(s, "Database", "South", "Sum", "Flow"));
                 }
             });
         }

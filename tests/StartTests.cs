@@ -1,4 +1,5 @@
 using System.Linq;
+using DalleRex.BrowseControl;
 using System.Windows.Forms;
 using Xunit;
 
@@ -33,6 +34,32 @@ namespace BrowseControl.Tests
                     Assert.Equal(new[] { "Delete Site", "Bulk Delete", "Rename Site", "Bulk Move", "Views", "-", "Format Data Type" },
                         menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
                     Assert.Empty(s.Host.Log);
+                }
+            });
+        }
+
+        [Fact]
+        public void AnExceptionOnTheUiThreadIsReportedAndTheProgramGoesOn()
+        {
+            Ui.Run(() =>
+            {
+                using (Session s = new Session())
+                using (Dialogs d = new Dialogs())
+                {
+                    // New Site -> Select with no type chosen, pressed as a user presses it.
+                    s.Click(s.Node("Database", "North"));
+                    s.ToolBarClick(13);
+                    NewSite newSite = Application.OpenForms.OfType<NewSite>().Single();
+                    Button select = Ui.Get<Button>(newSite, "buttonSelect");
+                    System.Drawing.Point centre = select.PointToScreen(new System.Drawing.Point(select.Width / 2, select.Height / 2));
+                    System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} click 1", centre.X, centre.Y)).WaitForExit();
+                    for (int i = 0; i < 100 && d.Messages.Count == 0; i++)
+                        Ui.Pump();
+                    Assert.Contains("Object reference", d.Messages.Single());
+                    Assert.Equal(d.Messages, s.Host.Log.Cast<string>());
+                    Assert.True(s.Host.Visible);
+                    Ui.Get<Button>(newSite, "buttonCancel").PerformClick();
+                    Assert.Empty(Application.OpenForms.OfType<NewSite>());
                 }
             });
         }

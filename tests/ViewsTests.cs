@@ -50,6 +50,38 @@ namespace BrowseControl.Tests
         }
 
         [Fact]
+        public void ConditionsSwitchedToLoggerFromGreaterThanTakeTheFamilyList()
+        {
+            Ui.Run(() =>
+            {
+                using (Session s = new Session())
+                using (Dialogs d = new Dialogs().On<CreateViews>(f =>
+                {
+                    Ui.Find<Button>(f, "btnNewView").PerformClick();
+                    StatementEditor root = Editors(f)[0];
+                    Ui.Get<ComboBox>(root, "cmbOperation").SelectedItem = Operation.GetOperation(OperationType.GreaterThan, false);
+                    Ui.Get<Button>(root, "btnAddChild").PerformClick();
+                    StatementEditor child = Ui.Get<FlowLayoutPanel>(root, "pnlChildren").Controls.OfType<StatementEditor>().Single();
+                    foreach (StatementEditor editor in new[] { root, child })
+                    {
+                        Ui.Get<ComboBox>(editor, "cmbField").SelectedItem = Field.GetField(FieldType.Logger);
+                        Assert.True(Ui.Get<ComboBox>(editor, "cmbCriteria").Visible);
+                        Ui.Get<ComboBox>(editor, "cmbOperation").SelectedItem = Operation.GetOperation(OperationType.Equal, false);
+                    }
+                    Ui.Get<ComboBox>(root, "cmbCriteria").SelectedValue = "XiLog";
+                    Ui.Get<ComboBox>(child, "cmbCriteria").SelectedValue = "DeltaSeries";
+                    Ui.Get<ComboBox>(child, "cmbAndOr").SelectedValue = BasicOperationType.Or;
+                    Ui.Find<Button>(f, "btnOK").PerformClick();
+                }))
+                {
+                    s.MenuClick("Views");
+                    Ui.Pump();
+                    Assert.Equal(new[] { "Hilltop", "Inlet" }, Session.Texts(s.Node("Views", "View 1")).OrderBy(t => t).ToArray());
+                }
+            });
+        }
+
+        [Fact]
         public void DuplicateNamesKeepTheDialogOpenAndCancelChangesNothing()
         {
             Ui.Run(() =>

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
@@ -32,6 +33,10 @@ namespace Host
             Controls.Add(m_pnlContent);
             Controls.Add(m_lstLog);
             m_PlugIns.Add(new DataBasePlugIn(objDataBase));
+            // An exception on the UI thread is reported as showerror reports one, and the program
+            // goes on.
+            Application.ThreadException += ReportThreadException;
+            Disposed += delegate { Application.ThreadException -= ReportThreadException; };
             // The browser keeps its search history in LocalApplicationData/<entry assembly name>.
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                 Assembly.GetEntryAssembly().GetName().Name));
@@ -83,6 +88,11 @@ namespace Host
                 }
                 objPlugIn.Init();
             }
+        }
+
+        private void ReportThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            Execute(new PlugCmd(this, "Host", "showerror", e.Exception));
         }
 
         /// <summary>

@@ -96,6 +96,14 @@ namespace Valmebex.DerivedSite
             }
             objSkeleton.SetSourceLoggingFunctionSkeletons(sources);
             objSkeleton.AddLinks(objSite);
+            // An edited site's logging function is replaced through the database, so that those
+            // who listen for new logging functions (the browser's shadow nodes) see the sources.
+            PWObject objOutput = objSite.Children.Find(objChild => objChild.DataObjectType == ObjectType.LoggingFunctions);
+            if (!m_bNew && objOutput != null)
+            {
+                m_DataBase.RemovePWObject(objOutput);
+                m_DataBase.AddPWObject(objOutput.Name, ObjectType.LoggingFunctions, objSite);
+            }
             new DerivedSite(m_DataBase, objSite, false).Save();
             Close();
         }
