@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.ComponentModel;
 using System.Drawing;
@@ -36,9 +37,10 @@ namespace DalleRex.BrowseControl
 
         /// <summary>
         /// Logging functions waiting for their derived sites to be re-saved. Filled on the thread
-        /// that raises the update, drained on a pool thread by the timer.
+        /// that raises the update, drained on a pool thread by the timer, so the stack is a
+        /// concurrent one.
         /// </summary>
-        private Stack<PWObject> DerivedLoggingFns = new Stack<PWObject>();
+        private ConcurrentStack<PWObject> DerivedLoggingFns = new ConcurrentStack<PWObject>();
         private bool m_bInitialising = true;
         private const string m_strSearchFileName = "browsesearch.txt";
         private const string m_TreeViewDataFormat = "System.Windows.Forms.TreeNode";
@@ -158,7 +160,7 @@ namespace DalleRex.BrowseControl
             LoadImageList();
             LoadSearch();
 
-            DerivedLoggingFns = new Stack<PWObject>();
+            DerivedLoggingFns = new ConcurrentStack<PWObject>();
             m_CreateDerivedSitesTimer = new System.Windows.Forms.Timer();
             // 900000 ms gives 15 minutes between drains of DerivedLoggingFns.
             m_CreateDerivedSitesTimer.Interval = 900000;
@@ -185,18 +187,20 @@ namespace DalleRex.BrowseControl
         /// <summary>
         /// Drains the logging functions that OnPreUpdateLoggingFunction deferred during FTP
         /// downloads. The stack returns them newest first, and a function pushed twice is refreshed
-        /// twice. A function whose site no longer has forward derived sites is dropped.
+        /// twice. A function whose site no longer has forward derived sites is dropped. The timer
+        /// is enabled again on the UI thread, whose message loop makes it tick.
         /// </summary>
         public void CreateDerivedSites()
         {
-            while (DerivedLoggingFns.Count > 0)
+            PWObject loggingFunction;
+            while (DerivedLoggingFns.TryPop(out loggingFunction))
             {
-                var loggingFunction = DerivedLoggingFns.Pop();
                 PWObject site = ((PWObject)loggingFunction.Parent);
                 if (site.m_ForwardDerivedSites.Count > 0)
                     RefreshDerivedSite(site, loggingFunction);
             }
-            m_CreateDerivedSitesTimer.Enabled = true;
+            if (!m_FormClosing)
+                BeginInvoke((MethodInvoker)delegate { m_CreateDerivedSitesTimer.Enabled = true; });
         }
         /// <summary>
         /// Cloooooooooooooooose!
@@ -1061,8 +1065,9 @@ namespace DalleRex.BrowseControl
         /// <summary>
         /// Label is null when the edit ends with no change, and an empty label is refused.
         /// IsLegalPWObjectName may adjust the name through ref. After a rename, the node shows the
-        /// name the database kept. If the user declines or the rename fails, CancelEdit puts the
-        /// old text back. The tree is re-sorted in every case.
+        /// name the database kept, so a label the name check adjusted is cancelled too. If the user
+        /// declines or the rename fails, CancelEdit puts the old text back. The tree is re-sorted
+        /// in every case.
         /// </summary>
         private void EditLabel(object sender, NodeLabelEditEventArgs e)
         {
@@ -1089,7 +1094,7 @@ namespace DalleRex.BrowseControl
                     {
                         MessageBox.Show(String.Format(Language.srNameContainsIllegalCharacters, "\\/:*?\"<>|@,!"));
                     }
-                    e.CancelEdit = !bRenamed;
+                    e.CancelEdit = !bRenamed || strNewName != e.Label;
                 }
                 else
                 {
@@ -1330,8 +1335,8 @@ namespace DalleRex.BrowseControl
                         ArrayList ar = a_objCmd.ArgIn as ArrayList;
 
                         // Acts only on the derived-site entry announced by newsiteavailable. The
-                        // last clicked node is the place it is created for.
-                        if (ar == null || !ar[0].ToString().Equals(Language.srDerivedSite))
+                        // last clicked node is the place it is created for; with none, nothing is.
+                        if (ar == null || !ar[0].ToString().Equals(Language.srDerivedSite) || m_trnClickedNode == null)
                         {
                             break;
                         }
@@ -1369,7 +1374,7 @@ namespace DalleRex.BrowseControl
         }
 
         /// <summary>
-        /// Detaches the handlers added in InitialiseDataBase.
+        /// Detaches the handlers added in InitialiseDataBase and OnBuildDatabaseFinish.
         /// </summary>
         void IPlugBI.Term()
         {
@@ -1381,6 +1386,13 @@ namespace DalleRex.BrowseControl
                 m_objDataBase.OnViewNameChanged -= m_objDataBase_OnViewNameChanged;
                 m_objDataBase.OnViewAdded -= m_objDataBase_OnViewAdded;
                 m_objDataBase.OnViewRemoved -= m_objDataBase_OnViewRemoved;
+                m_objDataBase.OnMove -= new OnMoveDelegate(OnMove);
+                m_objDataBase.OnAddPWObjectEventHandler -= new AddPWObjectEventHandler(this.OnAddPWObject);
+                m_objDataBase.OnAddLoggingFunction -= new OnAddLoggingFunctionDelegate(this.OnAddLoggingFunction);
+                m_objDataBase.OnRemovePWObjectEventHandler -= new RemovePWObjectEventHandler(this.OnRemovePWObject);
+                m_objDataBase.OnRenamePWObjectEventHandler -= new RenamePWObjectEventHandler(this.OnRenamePWObject);
+                m_objDataBase.OnPreUpdateLoggingFunction -= new OnPreUpdateLoggingFunctionDelegate(this.OnPreUpdateLoggingFunction);
+                m_objDataBase.OnSetConfigEventHandler -= new OnSetConfigEventHandler(m_objDataBase_OnSetConfigEventHandler);
             }
         }
 
@@ -1946,7 +1958,7 @@ namespace DalleRex.BrowseControl
         /// <summary>
         /// PDAPWObject payloads are copied and PWObject payloads moved. Dropping on empty space
         /// targets the root. Structure objects are added only when CopyCEData reports no flows, and
-        /// only one level of children. Exceptions in that step are ignored.
+        /// only one level of children. Exceptions in that step are reported.
         /// </summary>
         private void trvBrowse_DragDrop(Object a_objSender, DragEventArgs a_DragEvent)
         {
@@ -1973,14 +1985,17 @@ namespace DalleRex.BrowseControl
                                     m_objDataBase.SaveCEFileStructure();
                                 }
                             }
-                            catch { }
+                            catch (Exception objException)
+                            {
+                                ShowFatalException(objException);
+                            }
                         }
                     }
                 }
             }
             else if (a_DragEvent.Data.GetDataPresent(typeof(PWObject)))
             {
-                PWObject pwObjectDestination = (PWObject)m_objBrowseControl.GetNodeAt(m_objBrowseControl.PointToClient(new Point(a_DragEvent.X, a_DragEvent.Y))).Tag;
+                PWObject pwObjectDestination = (PWObject)(m_objBrowseControl.GetNodeAt(m_objBrowseControl.PointToClient(new Point(a_DragEvent.X, a_DragEvent.Y))) ?? m_trnRootNode).Tag;
                 PWObject pwObject = (PWObject)a_DragEvent.Data.GetData(typeof(PWObject));
                 if (m_objDataBase.CanMoveObject(pwObject, pwObjectDestination))
                 {
@@ -2014,7 +2029,7 @@ namespace DalleRex.BrowseControl
         private void trvBrowse_ItemDrag(object a_objSender, System.Windows.Forms.ItemDragEventArgs a_ItemDragEvent)
         {
             PWObject item = (a_ItemDragEvent.Item as TreeNode).Tag as PWObject;
-            if (item.DataObjectType != (ObjectType.Nothing | ObjectType.CEData | ObjectType.Database | ObjectType.Group))
+            if ((item.DataObjectType & (ObjectType.Nothing | ObjectType.CEData | ObjectType.Database | ObjectType.Group)) == 0)
             {
                 // The drop and enter handlers find this payload with
                 // GetDataPresent(typeof(PWObject)), which looks it up by the type's full name.
@@ -2923,16 +2938,18 @@ namespace DalleRex.BrowseControl
                 if (File.Exists(m_strSearchFilePath))
                     File.Delete(m_strSearchFilePath);
 
-                TextWriter tw = new StreamWriter(m_strSearchFilePath);
-                // Writes at most the first 100 entries in list order; with 150 entries, the last
-                // 50 are dropped.
-                for (int i = 0; i < 100 && i < m_objcomboSearch.Items.Count; i++)
+                using (TextWriter tw = new StreamWriter(m_strSearchFilePath))
                 {
-                    string s = (m_objcomboSearch.Items[i] as string);
-                    if (s != null)
-                        tw.WriteLine(s);
+                    // Writes at most the first 100 entries in list order; with 150 entries, the
+                    // last 50 are dropped.
+                    for (int i = 0; i < 100 && i < m_objcomboSearch.Items.Count; i++)
+                    {
+                        string s = (m_objcomboSearch.Items[i] as string);
+                        if (s != null)
+                            tw.WriteLine(s);
+                    }
+                    tw.Close();
                 }
-                tw.Close();
             }
             catch(Exception e)
             {
@@ -3002,6 +3019,7 @@ namespace DalleRex.BrowseControl
         /// </summary>
         private void btnFindPrevious_Click(System.Object sender, System.EventArgs e)
         {
+            m_intObjectCount = 0;
             foreach (TreeNode trn in m_objSearchList)
             {
                 m_intObjectCount = m_intObjectCount + 1;

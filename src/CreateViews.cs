@@ -116,6 +116,8 @@ namespace DalleRex.BrowseControl {
 			if (cmbViews.SelectedItem != null) {
 				DynamicGroup statementgroup = (DynamicGroup)cmbViews.SelectedItem;
 				txtName.Text = statementgroup.Name;
+				while (pnlStatements.Controls.Count > 0)
+					pnlStatements.Controls[0].Dispose();
 				pnlStatements.Controls.Clear();
 				StatementEditor lastAdded = new StatementEditor(statementgroup.Statement);
 				pnlStatements.Controls.Add(lastAdded);
@@ -135,6 +137,7 @@ namespace DalleRex.BrowseControl {
 			((DynamicGroup)cmbViews.SelectedItem).Statement.RemoveStatement(args.Child);
 			((StatementEditor)sender).RemoveFromParentEvent -= this.nextStatement_RemoveFromParentEvent;
 			pnlStatements.Controls.Remove((Control)sender);
+			((Control)sender).Dispose();
 		}
 
 		private void btnAdd_Click(object sender, EventArgs e) {
@@ -186,8 +189,9 @@ namespace DalleRex.BrowseControl {
 			Views.Remove((DynamicGroup)cmbViews.SelectedItem);
 			this.UpdateViews();
 			// Selects the last remaining view; with none left the index is -1 and the selection
-			// clears.
+			// clears. Where the index stays the same no event fires, so the handler runs here too.
 			cmbViews.SelectedIndex = cmbViews.Items.Count - 1;
+			this.cmbViews_SelectedIndexChanged(cmbViews, EventArgs.Empty);
 			this.btnNewView.Enabled = Views.Count < MAXVIEWS - 1;
 		}
 
@@ -205,8 +209,8 @@ namespace DalleRex.BrowseControl {
 			});
 			// DialogResult is set only when all names are unique; otherwise the dialog stays open.
 			if (messages.Count > 0) {
-				ListMsgBox err = new ListMsgBox(messages.ToArray(), Language.srDuplicateView);
-				err.ShowDialog(this);
+				using (ListMsgBox err = new ListMsgBox(messages.ToArray(), Language.srDuplicateView))
+					err.ShowDialog(this);
 			}
 			else
 				this.DialogResult = DialogResult.OK;

@@ -167,6 +167,8 @@ namespace DalleRex.BrowseControl
         private void OpenSelected()
         {
             string siteType = listBoxSiteTypes.SelectedItem as string;
+            if (siteType == null)
+                return;
             ArrayList args = new ArrayList();
             args.Add(siteType);
             PlugCmd creationCommand = new PlugCmd((IPlugBI)m_objHost, "", "createnewsite", args);

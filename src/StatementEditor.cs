@@ -179,11 +179,15 @@ namespace DalleRex.BrowseControl
             foreach (object item in cmb.Items)
             {
                 string displayedString = (string)type.GetProperty(cmb.DisplayMember).GetValue(item, null);
-                System.Drawing.SizeF size1 = System.Drawing.Graphics.FromImage(new System.Drawing.Bitmap(1, 1)).MeasureString(displayedString,
-                    cmb.Font);
-                if (size1.Width > size)
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(1, 1))
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
                 {
-                    size = (int)size1.Width;
+                    System.Drawing.SizeF size1 = graphics.MeasureString(displayedString,
+                        cmb.Font);
+                    if (size1.Width > size)
+                    {
+                        size = (int)size1.Width;
+                    }
                 }
             }
             cmb.Width = size + 20; // +20 for the combobox's actual width and from the flow layout
@@ -196,6 +200,8 @@ namespace DalleRex.BrowseControl
         /// </summary>
         private void PopulateChildren()
         {
+            while (pnlChildren.Controls.Count > 0)
+                pnlChildren.Controls[0].Dispose();
             pnlChildren.Controls.Clear();
             foreach (StatementOperation child in m_statementOperation.Statement.ChildStatements)
             {
@@ -215,6 +221,7 @@ namespace DalleRex.BrowseControl
             m_statementOperation.Statement.RemoveStatement(args.Child);
             (sender as StatementEditor).RemoveFromParentEvent -= new RemoveFromParentHandler(nextStatement_RemoveFromParentEvent);
             pnlChildren.Controls.Remove((Control)sender);
+            ((Control)sender).Dispose();
             btnAddChild.Enabled = m_statementOperation.Statement.ChildStatements.Count < MAXCHILD;
         }
 

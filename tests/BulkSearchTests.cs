@@ -94,6 +94,12 @@ namespace BrowseControl.Tests
                     s.Restart();
                     Assert.NotNull(s.Node("Database", "South", "Handheld", "Meter"));
                     Assert.NotNull(s.Node("Database", "South", "Hilltop"));
+
+                    // Empty space below the last node targets the root.
+                    Point below = s.Tree.PointToScreen(new Point(5, s.Tree.ClientSize.Height - 2));
+                    hilltop = (PWObject)s.Node("Database", "South", "Hilltop").Tag;
+                    Ui.Call(s.Browser, "trvBrowse_DragDrop", s.Tree, new DragEventArgs(new DataObject("DalleRex.CommonData.PWObject", hilltop), 0, below.X, below.Y, DragDropEffects.Move, DragDropEffects.Move));
+                    Assert.NotNull(s.Node("Database", "Hilltop"));
                 }
             });
         }
@@ -124,6 +130,14 @@ namespace BrowseControl.Tests
                     Assert.Same(s.Node("Database", "North", "Hills", "Hilltop", "Flow"), s.Tree.SelectedNode);
                     Ui.Call(s.Browser, "btnFindPrevious_Click", combo, null);
                     Assert.Equal(3, d.Messages.Count);
+                    // Find Previous from a node outside the matches, then from a match, steps back.
+                    Ui.Call(s.Browser, "btnFindNext_Click", combo, null);
+                    Ui.Call(s.Browser, "btnFindNext_Click", combo, null);
+                    s.Tree.SelectedNode = s.Node("Database", "North");
+                    Ui.Call(s.Browser, "btnFindPrevious_Click", combo, null);
+                    s.Tree.SelectedNode = s.Node("Database", "North", "Inlet", "Flow");
+                    Ui.Call(s.Browser, "btnFindPrevious_Click", combo, null);
+                    Assert.Same(s.Node("Database", "North", "Hills", "Hilltop", "Flow"), s.Tree.SelectedNode);
                     combo.Text = "zzz";
                     Ui.Call(s.Browser, "btnSearch_Click", combo, null);
                     Assert.Equal("Unable to find a match for zzz - please re-type.", d.Messages.Last());

@@ -87,6 +87,15 @@ namespace BrowseControl.Tests
                     Edit("Copy", "Inlet / Flow");
                     Assert.Equal(new[] { 2.0, 3 }, Values(s, "Database", "North", "Copy", "Flow"));
                     Assert.Empty(Application.OpenForms.OfType<NewSite>());
+
+                    // With the last press on empty tree space there is no place for it: nothing opens.
+                    s.ToolBarClick(13);
+                    Ui.Call(s.Browser, "trvBrowse_MouseDown", s.Tree, new MouseEventArgs(MouseButtons.Left, 1, 5, s.Tree.ClientSize.Height - 2, 0));
+                    newSite = Application.OpenForms.OfType<NewSite>().Single();
+                    Ui.Get<ListBox>(newSite, "listBoxSiteTypes").SelectedIndex = 0;
+                    Ui.Get<Button>(newSite, "buttonSelect").PerformClick();
+                    Ui.Pump();
+                    Assert.Empty(Application.OpenForms.OfType<DerivedSiteView>());
                 }
             });
         }
@@ -108,6 +117,17 @@ namespace BrowseControl.Tests
                     Assert.Equal(new[] { 9, 1.5 }, Values(s, "Database", "South", "Total", "Flow"));
                     s.Browser.CreateDerivedSites();
                     Assert.Equal(new[] { 9, 18.5 }, Values(s, "Database", "South", "Total", "Flow"));
+
+                    // The timer drains the downloads, and again after each drain.
+                    Ui.Get<Timer>(s.Browser, "m_CreateDerivedSitesTimer").Interval = 50;
+                    foreach (double value in new[] { 30.0, 40 })
+                    {
+                        inlet.Data[T1] = value;
+                        s.DataBase.UpdateLoggingFunction(inlet, true);
+                        for (int i = 0; i < 50 && Values(s, "Database", "South", "Total", "Flow")[1] != value - 1.5; i++)
+                            Ui.Pump();
+                        Assert.Equal(new[] { 9, value - 1.5 }, Values(s, "Database", "South", "Total", "Flow"));
+                    }
                 }
             });
         }

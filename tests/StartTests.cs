@@ -39,27 +39,26 @@ namespace BrowseControl.Tests
         }
 
         [Fact]
-        public void AnExceptionOnTheUiThreadIsReportedAndTheProgramGoesOn()
+        public void SelectWithNoTypeChosenSendsNothing()
         {
             Ui.Run(() =>
             {
                 using (Session s = new Session())
                 using (Dialogs d = new Dialogs())
                 {
-                    // New Site -> Select with no type chosen, pressed as a user presses it.
+                    // New Site -> Select with no type chosen, then Cancel, pressed as a user presses them.
                     s.Click(s.Node("Database", "North"));
                     s.ToolBarClick(13);
                     NewSite newSite = Application.OpenForms.OfType<NewSite>().Single();
-                    Button select = Ui.Get<Button>(newSite, "buttonSelect");
+                    Button select = Ui.Get<Button>(newSite, "buttonSelect"), cancel = Ui.Get<Button>(newSite, "buttonCancel");
                     System.Drawing.Point centre = select.PointToScreen(new System.Drawing.Point(select.Width / 2, select.Height / 2));
-                    System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} click 1", centre.X, centre.Y)).WaitForExit();
-                    for (int i = 0; i < 100 && d.Messages.Count == 0; i++)
+                    System.Drawing.Point centre2 = cancel.PointToScreen(new System.Drawing.Point(cancel.Width / 2, cancel.Height / 2));
+                    System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} click 1 mousemove {2} {3} click 1", centre.X, centre.Y, centre2.X, centre2.Y)).WaitForExit();
+                    for (int i = 0; i < 100 && Application.OpenForms.OfType<NewSite>().Any(); i++)
                         Ui.Pump();
-                    Assert.Contains("Object reference", d.Messages.Single());
-                    Assert.Equal(d.Messages, s.Host.Log.Cast<string>());
-                    Assert.True(s.Host.Visible);
-                    Ui.Get<Button>(newSite, "buttonCancel").PerformClick();
                     Assert.Empty(Application.OpenForms.OfType<NewSite>());
+                    Assert.Empty(d.Messages);
+                    Assert.Empty(s.Host.Log);
                 }
             });
         }
