@@ -156,7 +156,7 @@ namespace DalleRex.BrowseControl
             // Reading Handle forces the window handle to exist now. Without a handle,
             // InvokeRequired answers false and BeginInvoke throws for database events raised
             // before the control is first shown.
-            IntPtr foo = Handle;
+            IntPtr handle = Handle;
             LoadImageList();
             LoadSearch();
 
@@ -1682,13 +1682,13 @@ namespace DalleRex.BrowseControl
 
         private void BrowseButtonClick(object sender, System.Windows.Forms.ToolStripItemClickedEventArgs tleTBEA)
         {
-            int iImageIndex = m_objToolBar.Items.IndexOf(tleTBEA.ClickedItem);
+            int iButtonIndex = m_objToolBar.Items.IndexOf(tleTBEA.ClickedItem);
             TreeNode trnSelectedItem = m_objBrowseControl.SelectedNode;
             // Clicks on the search items, the refresh button or a separator map to values with no
             // case below, so they only re-run GreyButtons.
-            m_enuToolBarButton m_enpEnum = (m_enuToolBarButton)iImageIndex;
+            m_enuToolBarButton enuButton = (m_enuToolBarButton)iButtonIndex;
 
-            switch (m_enpEnum)
+            switch (enuButton)
             {
                 // Picks the first free name. For example, with Group1 and Group2 under the
                 // selected object, the new group is Group3. This button is enabled only with the
@@ -1702,13 +1702,13 @@ namespace DalleRex.BrowseControl
                     m_objDataBase.AddPWObject(Language.srGroup + count.ToString(), ObjectType.Group, (PWObject)trnSelectedItem.Tag);
                     break;
                 case m_enuToolBarButton.m_enuAddSubGroup:
-                    int count2 = 1;
+                    int subGroupCount = 1;
                     // Unlike the group case, the name lookup passes no parent.
-                    while (m_objDataBase.FindObject(Language.srSubGroup + count2.ToString(), ObjectType.SubGroup, null, false) != null)
+                    while (m_objDataBase.FindObject(Language.srSubGroup + subGroupCount.ToString(), ObjectType.SubGroup, null, false) != null)
                     {
-                        count2++;
+                        subGroupCount++;
 					}
-                    m_objDataBase.AddPWObject(Language.srSubGroup + count2.ToString(), ObjectType.SubGroup, (PWObject)trnSelectedItem.Tag, false);
+                    m_objDataBase.AddPWObject(Language.srSubGroup + subGroupCount.ToString(), ObjectType.SubGroup, (PWObject)trnSelectedItem.Tag, false);
                     break;
                 case m_enuToolBarButton.m_enuAddSite:
                     TreeNode trn = trnSelectedItem;
@@ -2725,15 +2725,15 @@ namespace DalleRex.BrowseControl
                         // Every derived site Select returns is named in the warning, for example
                         // "The derived sites 'A', 'B', 'C' are dependent…": a comma follows each
                         // name but the last.
-                        var selChildren = pwObject.Select(pwObject2 => pwObject2.IsDerivedSite, true);
+                        var selChildren = pwObject.Select(child => child.IsDerivedSite, true);
                         if (selChildren.Count > 0)
                         {
                             message += ".\n" + Language.srThe_derived + " " +
                                        (selChildren.Count == 1 ? Language.srSite : Language.srSites);
                             var cnt = 0;
-                            foreach (var pwObject2 in selChildren)
+                            foreach (var derivedSite in selChildren)
                             {
-                                message += " '" + pwObject2.Name + "'" +
+                                message += " '" + derivedSite.Name + "'" +
                                            (selChildren.Count > 1 && cnt < selChildren.Count - 1 ? "," : "");
                                 cnt++;
                             }
@@ -2761,13 +2761,13 @@ namespace DalleRex.BrowseControl
                                     if (objLoggerConfig.FileName.IndexOf(".virtual.setup.xml") >= 0
                                         && objNode.Name == objLoggerConfig.SiteName)
                                     {
-                                        var virutalSite = objLoggerConfig.HasVirtualSite;
-                                        if (virutalSite)
+                                        var hasVirtualSite = objLoggerConfig.HasVirtualSite;
+                                        if (hasVirtualSite)
                                         {
-                                            var virutalSiteObject =
+                                            var virtualSiteExists =
                                                 m_objDataBase.Manager.ObjectExists(objLoggerConfig.VirtualSiteName,
                                                                                      ObjectType.Sites, m_objDataBase.Manager.Root);
-                                            if (virutalSiteObject)
+                                            if (virtualSiteExists)
                                             {
                                                 MessageBox.Show(String.Format("{0} {1} {2}", Language.srAssociatedSite, objLoggerConfig.VirtualSiteName, Language.srNeedsRemoving));
                                                 continueToRemove = false;

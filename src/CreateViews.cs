@@ -175,13 +175,13 @@ namespace DalleRex.BrowseControl {
 				if (this.Views.Find(group => group.Name == DefaultName) == null)
 					break;
 			}
-			DynamicGroup group2 = new DynamicGroup(DefaultName);
-			group2.Statement = new Statement(Field.GetField(FieldType.SiteName), Operation.GetOperation(OperationType.EqualTo, false), "Site1");
-			Views.Add(group2);
+			DynamicGroup newView = new DynamicGroup(DefaultName);
+			newView.Statement = new Statement(Field.GetField(FieldType.SiteName), Operation.GetOperation(OperationType.EqualTo, false), "Site1");
+			Views.Add(newView);
 			this.UpdateViews();
 			// The handler is reattached by UpdateViews, so this selection builds the new view's
 			// editors.
-			cmbViews.SelectedItem = group2;
+			cmbViews.SelectedItem = newView;
 			this.btnNewView.Enabled = Views.Count < MAXVIEWS - 1;
 		}
 

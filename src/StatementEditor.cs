@@ -182,11 +182,11 @@ namespace DalleRex.BrowseControl
                 using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(1, 1))
                 using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
                 {
-                    System.Drawing.SizeF size1 = graphics.MeasureString(displayedString,
+                    System.Drawing.SizeF textSize = graphics.MeasureString(displayedString,
                         cmb.Font);
-                    if (size1.Width > size)
+                    if (textSize.Width > size)
                     {
-                        size = (int)size1.Width;
+                        size = (int)textSize.Width;
                     }
                 }
             }
