@@ -151,7 +151,7 @@ namespace DalleRex.BrowseControl
             m_strSearchFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Assembly.GetEntryAssembly().GetName().Name);
             m_strSearchFilePath = Path.Combine(m_strSearchFilePath, m_strSearchFileName);
             m_objBrowseControl.TreeViewNodeSorter = new PWObjectNodeSorter();
-            m_trnViews = new TreeNode(String.Format(Language.srViews));
+            m_trnViews = new TreeNode(Language.srViews);
             m_trnRootNode = new TreeNode(Language.srDataBase);
             // Reading Handle forces the window handle to exist now. Without a handle,
             // InvokeRequired answers false and BeginInvoke throws for database events raised
@@ -178,10 +178,10 @@ namespace DalleRex.BrowseControl
         private void timer_Tick(object sender, EventArgs e)
         {
             m_CreateDerivedSitesTimer.Stop();
-            ThreadPool.QueueUserWorkItem((WaitCallback)(p =>
+            ThreadPool.QueueUserWorkItem(p =>
             {
                 CreateDerivedSites();
-            }));
+            });
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace DalleRex.BrowseControl
             PWObject loggingFunction;
             while (DerivedLoggingFns.TryPop(out loggingFunction))
             {
-                PWObject site = ((PWObject)loggingFunction.Parent);
+                PWObject site = loggingFunction.Parent;
                 if (site.m_ForwardDerivedSites.Count > 0)
                     RefreshDerivedSite(site, loggingFunction);
             }
@@ -368,7 +368,7 @@ namespace DalleRex.BrowseControl
         /// </summary>
         private void OnPreUpdateLoggingFunction(object sender, PWObject loggingFunction, bool isFTPDownload)
         {
-            PWObject site = ((PWObject)loggingFunction.Parent);
+            PWObject site = loggingFunction.Parent;
 
             if (site.m_ForwardDerivedSites.Count > 0)
             {
@@ -515,7 +515,7 @@ namespace DalleRex.BrowseControl
             // The Views root carries an ObjectType.Nothing object flagged IsViewRoot. Drag and
             // drop refuse it by that flag, the context menu offers Edit Views for the Nothing
             // type, and the Delete key skips it.
-            m_trnViews.Tag = PWObject.Create(ObjectType.Nothing, "Views", (PWObject)null);
+            m_trnViews.Tag = PWObject.Create(ObjectType.Nothing, "Views", null);
             ((PWObject)m_trnViews.Tag).CustomValues.Add("IsViewRoot", true);
             // 14 is the SearchGroup image in LoadImageList order.
             m_trnViews.ImageIndex = m_trnViews.SelectedImageIndex = 14;
@@ -528,7 +528,7 @@ namespace DalleRex.BrowseControl
             m_bInitialising = false;
 
             //get teh database to make all of the items, and the tree nodes expanded.
-            m_objDataBase.RecurseObjects(new RecurseObjectsHandler(ExpandItem), (PWObject)null, null);
+            m_objDataBase.RecurseObjects(new RecurseObjectsHandler(ExpandItem), null, null);
 
             //switch the notifyers back on
             m_objDataBase.OnMove += new OnMoveDelegate(OnMove);
@@ -621,7 +621,7 @@ namespace DalleRex.BrowseControl
         /// </summary>
         private void AddLoggingFunction(object sender, PWObject pw, LoggingFunction loggingFunction)
         {
-            PWObject parent = ((PWObject)pw.Parent);
+            PWObject parent = pw.Parent;
             if (!m_bInitialising && parent.IsDerivedSite && !loggingFunction.IsCumulative())
             {
                 DerivedSiteSkeleton d = new DerivedSiteSkeleton(m_objDataBase, parent, false);
@@ -999,7 +999,7 @@ namespace DalleRex.BrowseControl
                 {
                     // Back to the local tab alone: the first page is taken out, the rest are
                     // cleared, and the first is put back.
-                    TabPage tpLocal = (TabPage)m_tabControl.TabPages[0];
+                    TabPage tpLocal = m_tabControl.TabPages[0];
                     m_tabControl.TabPages.Remove(tpLocal);
                     m_tabControl.TabPages.Clear();
                     m_tabControl.TabPages.Add(tpLocal);
@@ -1711,8 +1711,6 @@ namespace DalleRex.BrowseControl
                     m_objDataBase.AddPWObject(Language.srSubGroup + subGroupCount.ToString(), ObjectType.SubGroup, (PWObject)trnSelectedItem.Tag, false);
                     break;
                 case m_enuToolBarButton.m_enuAddSite:
-                    TreeNode trn = trnSelectedItem;
-
                     NewSite.Show(m_objHost);
                     break;
                 case m_enuToolBarButton.m_enuRemoveGroup:
@@ -1803,7 +1801,7 @@ namespace DalleRex.BrowseControl
             if (m_mniRename != null)
                 m_mniRename.Enabled = pw != null && pw.DataObjectType >= ObjectType.Group && pw.DataObjectType <= ObjectType.Sites;
             if (m_mniChangeType != null)
-                m_mniChangeType.Enabled = tlbrBtnRemoveLoggingFunction.Enabled; ;
+                m_mniChangeType.Enabled = tlbrBtnRemoveLoggingFunction.Enabled;
 
             if (pw != null)
             {
@@ -1845,7 +1843,7 @@ namespace DalleRex.BrowseControl
             }
             catch (Exception objException)
             {
-                throw new BrowseControlException(String.Format("{0}", Language.srUnableToCreateTreeStructure), objException);
+                throw new BrowseControlException(Language.srUnableToCreateTreeStructure, objException);
             }
         }
 
@@ -2034,8 +2032,8 @@ namespace DalleRex.BrowseControl
                 // The drop and enter handlers find this payload with
                 // GetDataPresent(typeof(PWObject)), which looks it up by the type's full name.
                 // This format string and that name must stay equal.
-                DataObject objDataObject = new DataObject("DalleRex.CommonData.PWObject", ((TreeNode)a_ItemDragEvent.Item).Tag);
-                PWObject.CallOnDragStart((a_ItemDragEvent.Item as TreeNode).Tag as PWObject);
+                DataObject objDataObject = new DataObject("DalleRex.CommonData.PWObject", item);
+                PWObject.CallOnDragStart(item);
                 this.DoDragDrop(objDataObject, DragDropEffects.Copy | DragDropEffects.Move);
             }
         }
@@ -2189,7 +2187,7 @@ namespace DalleRex.BrowseControl
 
         private void GetImages(ref PlugCmd a_objPlugCmd)
         {
-            (a_objPlugCmd).ArgOut = imgBrowseList;
+            a_objPlugCmd.ArgOut = imgBrowseList;
         } // GetImages
 
         /// <summary>
@@ -2568,7 +2566,7 @@ namespace DalleRex.BrowseControl
                         {
                             // Old-style items also send sentpwobject to the plug-in that supplied
                             // them. The Click event is raised either way.
-                            PlugCmd objPlugCmd = new PlugCmd(this, ((PWMenuItem)objContextMenuItem).SourcePlugIn.PlugID, "sentpwobject", pw);
+                            PlugCmd objPlugCmd = new PlugCmd(this, objContextMenuItem.SourcePlugIn.PlugID, "sentpwobject", pw);
                             m_objHost.Execute(objPlugCmd);
                         }
 

@@ -127,7 +127,7 @@ namespace DalleRex.BrowseControl
       get
       {
         // Parsed from the displayed text, so it follows the current combo selection.
-        return (LoggingFunctionType)LoggingFunctionType.Parse( cboNewType.Text );
+        return LoggingFunctionType.Parse( cboNewType.Text );
       }
     }
     /// <summary>
@@ -137,7 +137,7 @@ namespace DalleRex.BrowseControl
     {
       get
       {
-        return (DataUnitsType)DataUnitsType.Parse( cboNewUnits.Text );
+        return DataUnitsType.Parse( cboNewUnits.Text );
       }
     }
     /// <summary>
@@ -373,8 +373,8 @@ namespace DalleRex.BrowseControl
     private void cboNewType_SelectedIndexChanged( object sender, System.EventArgs e )
     {
       // change the logging function
-      m_objLoggingFunction.Type = (LoggingFunctionType)LoggingFunctionType.Parse( cboNewType.Text );
-      m_objLoggingFunction.DataUnits = (DataUnitsType)LoggingFunction.GetDefaultUnits( (LoggingFunctionEnum)m_objLoggingFunction.Type );
+      m_objLoggingFunction.Type = LoggingFunctionType.Parse( cboNewType.Text );
+      m_objLoggingFunction.DataUnits = LoggingFunction.GetDefaultUnits( (LoggingFunctionEnum)m_objLoggingFunction.Type );
 
       // update the list
       cboNewUnits.Items.Clear();
@@ -391,9 +391,9 @@ namespace DalleRex.BrowseControl
       try
       {
         // change the logging function
-        m_objLoggingFunction.Type = (LoggingFunctionType)LoggingFunctionType.Parse( cboNewType.Text );
+        m_objLoggingFunction.Type = LoggingFunctionType.Parse( cboNewType.Text );
         // Type and units are reread from the combos so the command carries what is displayed.
-        m_objLoggingFunction.DataUnits = (DataUnitsType)DataUnitsType.Parse( cboNewUnits.Text );
+        m_objLoggingFunction.DataUnits = DataUnitsType.Parse( cboNewUnits.Text );
         // Sends the working copy to the DataBase plug-in with the formatloggingfunctiontype
         // command.
         m_objSourcePlugIn.Host.Execute( new PlugCmd( m_objSourcePlugIn, "DataBase", "formatloggingfunctiontype", m_objLoggingFunction ) );
