@@ -3056,8 +3056,8 @@ namespace DalleRex.BrowseControl
 
         private void comboSearch_KeyPressed(object sender, KeyPressEventArgs e)
         {
-            // 13 is Enter. Handled stops the key from reaching the combo box.
-            if (e.KeyChar == 13)
+            // Handled stops the key from reaching the combo box.
+            if (e.KeyChar == (char)Keys.Enter)
             {
                 btnSearch_Click(sender, null);
                 e.Handled = true;
