@@ -9,8 +9,8 @@ using Xunit;
 namespace BrowseControl.Tests
 {
     /// <summary>
-    /// Jobs 6 to 10 and 13: bulk delete and move, drag and drop, search, refresh, tooltips,
-    /// expanded state, and removing a site's phone or serial number.
+    /// Bulk delete and move, drag and drop, search, refresh, tooltips, expanded state, and
+    /// removing a site's phone or serial number.
     /// </summary>
     public class BulkSearchTests
     {

@@ -10,8 +10,7 @@ using Xunit;
 namespace BrowseControl.Tests
 {
     /// <summary>
-    /// Job 14: derived sites created, edited, drawn with shadow nodes, and re-saved from their
-    /// sources.
+    /// Derived sites created, edited, drawn with shadow nodes, and re-saved from their sources.
     /// </summary>
     public class DerivedSiteTests
     {

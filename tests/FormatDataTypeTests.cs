@@ -7,7 +7,7 @@ using Xunit;
 namespace BrowseControl.Tests
 {
     /// <summary>
-    /// Job 12: Format Data Type converts a logging function's data to a new type and units.
+    /// Format Data Type converts a logging function's data to a new type and units.
     /// </summary>
     public class FormatDataTypeTests
     {

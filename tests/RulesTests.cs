@@ -8,8 +8,8 @@ using Xunit;
 namespace BrowseControl.Tests
 {
     /// <summary>
-    /// The rules the database jobs rest on, and job 19: changes made through the database by other
-    /// parts show in the tree.
+    /// The rules the edits of the database rest on, and changes made through it by other parts
+    /// showing in the tree.
     /// </summary>
     public class RulesTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace BrowseControl.Tests
 {
     /// <summary>
-    /// Job 11: the Create Views dialog, the Views branch, and the rules views match sites by.
+    /// The Create Views dialog, the Views branch, and the rules views match sites by.
     /// </summary>
     public class ViewsTests
     {

@@ -6,9 +6,9 @@ using Xunit;
 namespace BrowseControl.Tests
 {
     /// <summary>
-    /// Jobs 2 to 5: add, remove, delete and rename, in the tree and in the file.
+    /// Add, remove, delete and rename, in the tree and in the file.
     /// </summary>
-    public class DatabaseJobTests
+    public class DatabaseEditTests
     {
         private const int AddGroup = 7, RemoveGroup = 8, AddSubGroup = 10, RemoveSubGroup = 11, RemoveSite = 14, RemoveLoggingFunction = 16;
 
